@@ -414,7 +414,7 @@ public class TestRunDatabaseService : TestRunDbContext, ITEUserManager
         serialCode = serialCode.Trim();
         var serverTestRun =
             TestRuns.Where(tr => tr.Passed.Equals(result) && string.Equals(tr.SerialCode.Trim(), serialCode))
-                .MaxBy(tr => tr.StartTime);
+                .OrderByDescending(tr => tr.StartTime).FirstOrDefault();
         if (serverTestRun == null)
             return null;
         return new TestRunQueryResult(serverTestRun);

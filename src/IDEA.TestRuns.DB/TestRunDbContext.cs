@@ -76,6 +76,7 @@ namespace IDEA.TestRuns.DB
                 };
 
             RegisterIndexTypes(indexTypes);
+            Configuration = new DbConfigurationManager(this);
             }
 
         /// <summary>

@@ -22,6 +22,7 @@ namespace IDEA.TestRuns.DB
 
         [Required]
         [DataMember]
+        [Column("access_level")]
         public WorkerUserLevel AccessLevel { get; set; }
 
         [Required]
