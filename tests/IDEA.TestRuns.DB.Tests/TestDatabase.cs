@@ -40,10 +40,10 @@ internal static class TestDatabase
         command.ExecuteNonQuery();
     }
 
-    public static string Unique(string prefix) => $"{prefix}-{Guid.NewGuid():N}"[..Math.Min(prefix.Length + 13, 50)];
+    public static string Unique(string prefix) => $"{prefix}-{Guid.NewGuid().ToString("N")[..12]}";
 
     public static TransportTesterDefinition NewTester(string name = null) =>
-        new() { Name = name ?? Unique("Tester"), SerialNumber = Unique("SN"), ProductionLine = Unique("L")[..20] };
+        new() { Name = name ?? Unique("Tester"), SerialNumber = Unique("SN"), ProductionLine = Unique("L") };
 
     public static PanelStep Step(string name, string method = null, string state = null, params PanelStep[] children) =>
         new() { StepName = name, MethodName = method, StateName = state, Passed = true, Attempts = 1, StartTime = new DateTime(2026, 1, 1), Children = children };
