@@ -6,6 +6,5 @@ namespace IDEA.CommonModels;
 public enum WorkerUserLevel
 {
     Operator,
-    Technician,
     Administrator
 }

@@ -1,4 +1,5 @@
 using IDEA.CommonModels.Interfaces;
+using IDEA.Databases.Models;
 using IDEA.TestRuns.Services;
 
 namespace IDEA.TestRuns.DB.Helpers;
@@ -42,7 +43,7 @@ public class ServerStepGenerator
         return step;
     }
 
-    private static T GetOrCreate<T>(Dictionary<string, T> known, string name, Func<string, Databases.Models.DbNameAddConditions, T> getOrCreate)
+    private static T GetOrCreate<T>(Dictionary<string, T> known, string name, Func<string, DbNameAddConditions, T> getOrCreate)
     {
         if (string.IsNullOrWhiteSpace(name))
             return default;
