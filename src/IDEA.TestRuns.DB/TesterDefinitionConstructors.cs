@@ -17,6 +17,7 @@ namespace IDEA.TestRuns.DB
             Initialize(name, serialNumber, productionLine);
         }
         public Tester(ITesterDefinition basedOn, int index = -1)
+            : this()
         {
             if (basedOn == null)
                 throw new ArgumentNullException(nameof(basedOn));

@@ -14,8 +14,8 @@ public class PanelPersistenceTests
     private readonly TransportTesterDefinition _tester = NewTester();
     private readonly string _script = Unique("Panel");
 
-    /// <summary>Two units in nests 0 and 1, two portions each; a failed virtual scope covers nest 1.</summary>
-    private PanelUpload Upload(Guid executionId, string fixtureError = "fixture fault")
+    /// <summary>Two units in nests 0 and 1, two portions each (unit 0's P2 in <paramref name="secondNest"/>); a failed virtual scope covers nest 1.</summary>
+    private PanelUpload Upload(Guid executionId, string fixtureError = "fixture fault", int secondNest = 0)
     {
         PanelUploadScope Scope(int? unit, int nest, string portion, bool passed = true, string error = null, params PanelStep[] steps) => new()
         {
@@ -28,7 +28,7 @@ public class PanelPersistenceTests
             Units = [new() { UnitIndex = 0, VirtualNestIndex = 0, SerialCode = $"{executionId:N}-0" }, new() { UnitIndex = 1, VirtualNestIndex = 1, SerialCode = $"{executionId:N}-1" }],
             Scopes =
             [
-                Scope(0, 0, "P1", steps: Step("Root", children: Step("Child", "Measure", "On"))), Scope(0, 0, "P2", steps: Step("Root")),
+                Scope(0, 0, "P1", steps: Step("Root", children: Step("Child", "Measure", "On"))), Scope(0, secondNest, "P2", steps: Step("Root")),
                 Scope(1, 1, "P1", steps: Step("Root", children: Step("Child", "Measure", "On"))), Scope(1, 1, "P2", steps: Step("Root")),
                 Scope(null, 1, "Fixture", false, fixtureError)
             ]
@@ -60,6 +60,15 @@ public class PanelPersistenceTests
         }
 
         Assert.Equal(upload.Payload, (await _panels.ReadAsync(executionId)).Payload);
+    }
+
+    [Fact]
+    public async Task Panel_WithAUnitTestedInTwoNests_IsReportedAsCommittedWhenSentAgain()
+    {
+        var executionId = Guid.NewGuid();
+        await _panels.CreateTestRunsAsync(Upload(executionId, secondNest: 1));
+
+        Assert.True((await _panels.CreateTestRunsAsync(Upload(executionId, secondNest: 1))).AlreadyCommitted);
     }
 
     [Fact]

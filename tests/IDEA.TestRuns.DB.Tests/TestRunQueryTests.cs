@@ -52,12 +52,13 @@ public class TestRunQueryTests(RecordedRuns runs) : IClassFixture<RecordedRuns>
     }
 
     [Fact]
-    public void GetTestRuns_OmitsATesterFilterThatMatchesNoTester_AndAnswersNullToNoRequest()
+    public void GetTestRuns_OmitsATesterFilterThatMatchesNoTester_OrNoConditions_AndRefusesNoRequest()
     {
         using var service = new TestRunDatabaseService();
 
         Assert.Equal([1, 2, 3, 4], Query(RecordedRuns.Day(1).Date, RecordedRuns.Day(4).Date, new TestRunFilterConditions(NewTester())));
-        Assert.Null(service.GetTestRuns(null));
+        Assert.Equal([1, 2, 3, 4], Days(service.GetTestRuns(new TestRunQueryRequest { DateFrom = RecordedRuns.Day(1).Date, DateTo = RecordedRuns.Day(4).Date })));
+        Assert.Throws<ArgumentNullException>(() => service.GetTestRuns(null));
     }
 
     [Fact]
@@ -74,9 +75,11 @@ public class TestRunQueryTests(RecordedRuns runs) : IClassFixture<RecordedRuns>
     }
 
     [Fact]
-    public void GetUnitTestRuns_GivesEveryRunOfTheUnitWithItsNamedStepResults()
+    public void GetUnitTestRuns_GivesEveryRunOfTheUnitWithItsNamedStepResults_BesideRunsWithNoSerialCode()
     {
         using var service = new TestRunDatabaseService();
+        service.CreateTestRun(service.GetOrRegisterTester(NewTester()), NewRun(runs.ModelA, null, RecordedRuns.Day(5)));
+        service.SaveContextChanges();
 
         var history = service.GetUnitTestRuns($" {runs.UnitA} ").Results;
 

@@ -14,7 +14,9 @@ public class TesterTests
         int id;
         using (var service = new TestRunDatabaseService())
         {
-            id = service.GetOrRegisterTester(definition).Id;
+            var tester = service.GetOrRegisterTester(definition);
+            Assert.Empty(tester.TestRuns);
+            id = tester.Id;
             service.SaveContextChanges();
         }
 

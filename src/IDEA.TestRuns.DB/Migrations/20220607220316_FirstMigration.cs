@@ -150,7 +150,7 @@ namespace IDEA.TestRuns.DB.Migrations
                                    
                                    CREATE TABLE IF NOT EXISTS `step` (
                                      `Id` INT(11) NOT NULL AUTO_INCREMENT,
-                                     `Name` VARCHAR(200) NOT NULL,
+                                     `Name` VARCHAR(300) NOT NULL,
                                      `Script_Id` INT(11) NOT NULL,
                                      `Method_Id` INT(11) NULL DEFAULT NULL,
                                      `State_Id` INT(11) NULL DEFAULT NULL,
@@ -203,7 +203,8 @@ namespace IDEA.TestRuns.DB.Migrations
 
                     b.Property<string>("Barcode")
                         .IsRequired()
-                        .HasColumnType("text");
+                        .HasMaxLength(300)
+                        .HasColumnType("varchar(300)");
 
                     b.Property<DateTime>("StartTime")
                         .HasColumnType("datetime")

@@ -16,7 +16,7 @@ public sealed class PanelPersistenceService(DbContextOptions options)
     public async Task<PanelCommitResult> CreateTestRunsAsync(PanelUpload upload, CancellationToken cancellationToken = default)
     {
         PanelUploadData data = upload.Read();
-        int count = data.Units.Sum(unit => data.Scopes.Where(scope => scope.UnitIndex == unit.UnitIndex).Select(scope => scope.Nest).Distinct().Count());
+        int count = data.Units.Count;
         TestRunDatabaseService context = new(_options);
         try
         {

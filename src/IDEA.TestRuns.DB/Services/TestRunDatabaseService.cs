@@ -436,7 +436,7 @@ public class TestRunDatabaseService : TestRunDbContext, ITEUserManager
             if (finalDateTime.HasValue)
                 query = query.Where(tr => tr.EndTime.CompareTo(finalDateTime) <= 0).ToList();
 
-            var filterConditions = queryRequest.ComplexConditions;
+            var filterConditions = queryRequest.ComplexConditions ?? TestRunFilterConditions.DefaultTestRunConditions;
 
             if (filterConditions.ResultType != TestResultType.Any)
             {
@@ -445,10 +445,10 @@ public class TestRunDatabaseService : TestRunDbContext, ITEUserManager
             }
 
             if (!string.IsNullOrWhiteSpace(filterConditions.ModelName))
-                query = query.Where(tr => tr.ScriptName.Equals(filterConditions.ModelName)).ToList();
+                query = query.Where(tr => filterConditions.ModelName.Equals(tr.ScriptName)).ToList();
 
             if (!string.IsNullOrWhiteSpace(filterConditions.SerialCode))
-                query = query.Where(tr => tr.SerialCode.Equals(filterConditions.SerialCode)).ToList();
+                query = query.Where(tr => filterConditions.SerialCode.Equals(tr.SerialCode)).ToList();
 
             var desiredTester = filterConditions.Tester;
             if (filterConditions.Tester != null)
@@ -472,7 +472,7 @@ public class TestRunDatabaseService : TestRunDbContext, ITEUserManager
         catch (Exception e)
         {
             Console.WriteLine($@"An error occurred getting test runs results: {e.Message}");
-            return null;
+            throw;
         }
     }
 
