@@ -10,7 +10,6 @@ using IDEA.TestRuns.DB;
 using IDEA.TestRuns.DB.Helpers;
 using Microsoft.EntityFrameworkCore;
 using MySql.EntityFrameworkCore.Extensions;
-using MySql.EntityFrameworkCore.Infrastructure;
 
 namespace IDEA.TestRuns.Services;
 
@@ -38,22 +37,22 @@ public class TestRunDatabaseService : TestRunDbContext, ITEUserManager
 
     internal ServerScript ResolvePanelScript(string name)
     {
-        return Scripts.Local.FirstOrDefault((ServerScript item) => item.Name == name) ?? CreateScript(name);
+        return Scripts.Local.FirstOrDefault(item => item.Name == name) ?? CreateScript(name);
     }
 
     internal Tester ResolvePanelTester(ITesterDefinition tester)
     {
-        return Testers.Local.FirstOrDefault((Tester item) => AreEquivalentTesters(item, tester)) ?? CreateTester(tester);
+        return Testers.Local.FirstOrDefault(item => AreEquivalentTesters(item, tester)) ?? CreateTester(tester);
     }
 
     internal ServerMethod ResolvePanelMethod(string name)
     {
-        return Methods.Local.FirstOrDefault((ServerMethod item) => item.Name == name) ?? CreateMethod(name);
+        return Methods.Local.FirstOrDefault(item => item.Name == name) ?? CreateMethod(name);
     }
 
     internal ServerState ResolvePanelState(string name)
     {
-        return States.Local.FirstOrDefault((ServerState item) => item.Name == name) ?? CreateState(name);
+        return States.Local.FirstOrDefault(item => item.Name == name) ?? CreateState(name);
     }
 
     public static TestRunDatabaseService GetLazyLoadedDatabase(bool enableProxy = false)
@@ -121,11 +120,11 @@ public class TestRunDatabaseService : TestRunDbContext, ITEUserManager
     {
         Testers.Load();
         var query = Testers.Local.ToList();
-        if (!string.IsNullOrEmpty(name)) query = query.Where(ttr => ttr.Name.Equals(name)).ToList();
+        if (!string.IsNullOrEmpty(name)) query = query.Where(tester => tester.Name.Equals(name)).ToList();
         if (!string.IsNullOrEmpty(productionLine))
-            query = query.Where(ttr =>
-                ttr.ProductionLine.Equals(productionLine)).ToList();
-        if (!string.IsNullOrEmpty(serialNumber)) query = query.Where(ttr => ttr.SerialNumber.Equals(serialNumber)).ToList();
+            query = query.Where(tester =>
+                tester.ProductionLine.Equals(productionLine)).ToList();
+        if (!string.IsNullOrEmpty(serialNumber)) query = query.Where(tester => tester.SerialNumber.Equals(serialNumber)).ToList();
 
         return query;
     }
@@ -618,7 +617,7 @@ public class TestRunDatabaseService : TestRunDbContext, ITEUserManager
     {
         string connectionString = GetConnectionString(ConnSettingNameStr);
         DbContextOptionsBuilder<TestRunDbContext> builder = new DbContextOptionsBuilder<TestRunDbContext>();
-        builder.UseMySQL(connectionString, (MySQLDbContextOptionsBuilder options) =>
+        builder.UseMySQL(connectionString, options =>
         {
             options.CommandTimeout((int)TimeSpan.FromMinutes(_migrationTimeoutInMinutes).TotalSeconds);
         });
