@@ -15,7 +15,7 @@ namespace IDEA.TestRuns.DB
     [Table("step_result")]
     public partial class ServerStepResult : BindableBase, ITEStepResult, IKeyData
     {
-        public static readonly int DetailsMaxLength = 1000;
+        public static readonly int DetailsMaxLength = _detailsMaxLength;
         private const int _detailsMaxLength = 1000;
         private const int _durationDigitsToRound = 4;
 
