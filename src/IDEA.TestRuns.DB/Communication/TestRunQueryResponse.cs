@@ -66,7 +66,7 @@ namespace IDEA.TestRuns.DB
             if (dbTestRun == null)
                 throw new ArgumentNullException(nameof(dbTestRun));
 
-            if (tester == null && dbTestRun?.Tester == null)
+            if (tester == null && dbTestRun.Tester == null)
                 throw new InvalidOperationException("Could not find any tester to the given test run.");
 
             Id = dbTestRun.Id;

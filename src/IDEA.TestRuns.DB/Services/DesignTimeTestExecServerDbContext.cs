@@ -31,7 +31,7 @@ namespace IDEA.TestRuns.DB.Services
             public void ConfigureDesignTimeServices(IServiceCollection serviceCollection)
             {
                 serviceCollection.AddEntityFrameworkMySQL();
-                (new EntityFrameworkRelationalDesignServicesBuilder(serviceCollection)).TryAddCoreServices();
+                new EntityFrameworkRelationalDesignServicesBuilder(serviceCollection).TryAddCoreServices();
             }
         }
 
